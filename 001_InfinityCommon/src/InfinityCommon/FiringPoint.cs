@@ -72,7 +72,7 @@ namespace InfinityCommon
     /// Initializes a new instance of the <see cref="T:InfinityCommon.FiringPoint" /> class.
     /// </summary>
     /// <param name="atmospherics">The atmospherics.</param>
-    /// <exception cref="JalsanixException">atmospherics</exception>
+    /// <exception cref="SierraException">atmospherics</exception>
     public FiringPoint(Atmospherics atmospherics)
     {
       if (atmospherics != null)
@@ -124,7 +124,7 @@ namespace InfinityCommon
       else
       {
         AppData.Instance.Logger.LogMessage("atmospherics == null.", LogTypes.Unexpected);
-        throw new JalsanixException("atmospherics == null.");
+        throw new SierraException("atmospherics == null.");
       }
     }
 

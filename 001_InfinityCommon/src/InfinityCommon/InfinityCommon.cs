@@ -233,4 +233,45 @@ namespace InfinityCommon {
 
         #endregion
     }
+
+    public class Position {
+        #region Fields
+
+        private double _x;
+        private double _y;
+        private double _z;
+
+        #endregion
+
+        #region Constructors
+
+        public Position() : this(0.0, 0.0, 0.0) {}
+
+        public Position(double x, double y, double z) {
+            _x = x;
+            _y = y;
+            _z = z;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public double X {
+            get { return _x; }
+            set { _x = value; }
+        }
+
+        public double Y {
+            get { return _y; }
+            set { _y = value; }
+        }
+
+        public double Z {
+            get { return _z; }
+            set { _z = value; }
+        }
+
+        #endregion
+    }
 }

@@ -45,6 +45,13 @@ namespace InfinityCommon
         Warning = 16,
         Information = 32,
         Message = 64,
-        DebugMessage = 128
+        DebugMessage = 128,
+        Error = Exception,
+        Fatal = Critical,
+        Info = Information,
+        Debug = DebugMessage,
+        Success = Message,
+        UI = Message,
+        Constructors = DebugMessage
     }
 }

@@ -1,0 +1,50 @@
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Text;
+using Xunit;
+
+namespace InfinityCommon.Tests
+{
+    public class AppDataTests
+    {
+        private readonly AppData data = AppData.Instance;
+
+        [Fact]
+        public void SettingsAreKeptAcrossSaveAndReload()
+        {
+            data.SetSetting("FirearmData", "Firearm00000000", "Rifle");
+            data.SetSetting("FirearmData", "Firearm00000001", "Pistol");
+            data.RemoveSetting("FirearmData", "Firearm00000001");
+            Assert.True(data.SettingsDirty);
+
+            data.Save();
+            Assert.False(data.SettingsDirty);
+            data.SetSetting("FirearmData", "Firearm00000000", "Changed");
+            data.Reload();
+
+            Assert.Equal("Rifle", data.GetSetting("FirearmData", "Firearm00000000"));
+            Assert.Equal(new[] { "Firearm00000000" }, data.GetSettingKeys("FirearmData"));
+            Assert.Null(data.GetSetting("FirearmData", "Firearm00000001"));
+        }
+
+        [Fact]
+        public void ReloadRecoversThePreviousFileWhenTheCurrentOneIsDamaged()
+        {
+            data.SetSetting("Recovery", "Value", 1);
+            data.Save();
+            data.SetSetting("Recovery", "Value", 2);
+            data.Save();
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var stream = store.OpenFile("AppData.xml", FileMode.Create))
+            {
+                var damaged = Encoding.Unicode.GetBytes("<AppData><PageSettings>");
+                stream.Write(damaged, 0, damaged.Length);
+            }
+
+            data.SetSetting("Recovery", "Value", 3);
+            data.Reload();
+
+            Assert.Equal(1, data.GetSetting("Recovery", "Value"));
+        }
+    }
+}
