@@ -46,5 +46,22 @@ namespace InfinityCommon.Tests
 
             Assert.Equal(1, data.GetSetting("Recovery", "Value"));
         }
+
+        [Fact]
+        public void ApplicationSettingsStoredByTheSettingsPageAreReadBack()
+        {
+            // As SettingsPage.AcceptChangeClick stores them and InitializeControlData reads them.
+            data.SetSetting("SierraAppSettings", "LogLevel", LogLevel.Information);
+            data.SetSetting("SierraAppSettings", "MaximumLogSize", 81920);
+            data.SetSetting("SierraAppSettings", "Units", UnitType.Metric);
+            data.Save();
+            data.SetSetting("SierraAppSettings", "LogLevel", LogLevel.None);
+            data.Reload();
+
+            Assert.Equal(LogLevel.Information, (LogLevel?)data.GetAppSetting("LogLevel"));
+            Assert.Equal(81920, (int?)data.GetAppSetting("MaximumLogSize"));
+            Assert.Equal(UnitType.Metric, (UnitType?)data.GetAppSetting("Units"));
+            Assert.Contains("Units", data.GetAppSettingKeys());
+        }
     }
 }

@@ -356,7 +356,7 @@ namespace InfinityCommon
 		/// <returns></returns>
 		public object GetAppSetting(string key)
 		{
-			return GetSetting("AppDataSettings", key);
+			return GetSetting(Constants.AppSettingsContext, key);
 		}
 
 		/// <summary>
@@ -365,7 +365,7 @@ namespace InfinityCommon
 		/// <returns></returns>
 		public string[] GetAppSettingKeys()
 		{
-			return GetSettingKeys("AppDataSettings");
+			return GetSettingKeys(Constants.AppSettingsContext);
 		}
 
 		/// <summary>

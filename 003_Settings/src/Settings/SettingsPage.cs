@@ -78,7 +78,7 @@ namespace SettingsPages
         {
             get
             {
-                var list = new Collection<string> { Resources.UnitsEnglish, Resources.UnitsMetric };
+                var list = new Collection<string> { Properties.Resources.UnitsEnglish, Properties.Resources.UnitsMetric };
                 return list;
             }
         }
@@ -149,7 +149,7 @@ namespace SettingsPages
         /// <param name="resourceManager">The resource manager.</param>
         public override void ChangeLanguage(System.Resources.ResourceManager resourceManager)
         {
-            System.Resources.ResourceManager resourceSettingsPages = resourceManager ?? Resources.ResourceManager;
+            System.Resources.ResourceManager resourceSettingsPages = resourceManager ?? Properties.Resources.ResourceManager;
             base.ChangeLanguage(resourceSettingsPages);
             var index = this.UnitsComboBox1.SelectedIndex;
 
