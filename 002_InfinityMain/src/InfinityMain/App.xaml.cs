@@ -81,9 +81,9 @@ namespace InfinitySeven
             Logger = new Log("Infinity.Log", maximumLogSize, logLevel);
             AppData.Instance.SetLogger(Logger);
             SingleInstance.Create("SierraInfinity", this);
-            Logger.LogMessage(Resources.AppLogFileOpened_NT, LogTypes.Info);
+            Logger.LogMessage(InfinitySeven.Properties.Resources.AppLogFileOpened_NT, LogTypes.Info);
             if (isLogSettingSmall)
-                Logger.LogMessage(Resources.AppLogSizeUpdated_NT + (40*1024).ToString(CultureInfo.InvariantCulture), LogTypes.Info);
+                Logger.LogMessage(InfinitySeven.Properties.Resources.AppLogSizeUpdated_NT + (40*1024).ToString(CultureInfo.InvariantCulture), LogTypes.Info);
 
             base.OnStartup(e);
         }
@@ -107,10 +107,10 @@ namespace InfinitySeven
                 var insertText = " ";
                 for (var x = 5; exception != null && x > 0; exception = exception.InnerException, x--)
                 {
-                    var message = string.Format(CultureInfo.InvariantCulture, Resources.AppLogUnhandledException_NT,
+                    var message = string.Format(CultureInfo.InvariantCulture, InfinitySeven.Properties.Resources.AppLogUnhandledException_NT,
                         insertText, exception.Message, exception.StackTrace);
                     Logger.LogMessage(message, LogTypes.Error);
-                    insertText = Resources.AppLogInnerException_NT;
+                    insertText = InfinitySeven.Properties.Resources.AppLogInnerException_NT;
                 }
             }
             e.Handled = true;
@@ -121,11 +121,11 @@ namespace InfinitySeven
             // At this point, we can't allow the application to keep going because it might corrupt data, duplicate data, etc.
             MessageBoxButton button = allowEscalation ? MessageBoxButton.YesNo : MessageBoxButton.OK;
 
-            var info = allowEscalation ? Resources.AppLogCriticalErrorLoggingInfo1 : Resources.AppLogCriticalErrorLoggingInfo2;
-            var mbErrorBuilder = Resources.AppLogCriticalError1 + info + Resources.AppLogCriticalError2;
-            var logFileName = Logger != null ? Logger.FileName : Resources.LogAppLoggerFileNameUnknown;
+            var info = allowEscalation ? InfinitySeven.Properties.Resources.AppLogCriticalErrorLoggingInfo1 : InfinitySeven.Properties.Resources.AppLogCriticalErrorLoggingInfo2;
+            var mbErrorBuilder = InfinitySeven.Properties.Resources.AppLogCriticalError1 + info + InfinitySeven.Properties.Resources.AppLogCriticalError2;
+            var logFileName = Logger != null ? Logger.FileName : InfinitySeven.Properties.Resources.LogAppLoggerFileNameUnknown;
             var message2 = string.Format(CultureInfo.InvariantCulture, mbErrorBuilder, logFileName,AppData.Instance.AppDataFilePath);
-            if (MessageBox.Show(message2, Resources.ApplicationError, button, MessageBoxImage.Stop) == MessageBoxResult.Yes)
+            if (MessageBox.Show(message2, InfinitySeven.Properties.Resources.ApplicationError, button, MessageBoxImage.Stop) == MessageBoxResult.Yes)
             {
                 SetSetting("LogLevel", (LogLevel) (-1));
                 SaveSettings();

@@ -297,23 +297,23 @@ namespace InfinitySeven
                 foreach (UpdateVersionInformation currentVersion in currentVersions)
                 {
                     string fileName = currentVersion.Path.Replace("{Root}", baseDir) + currentVersion.ModuleName;
-                    Version installedVersion;
+                    System.Version installedVersion;
                     if (System.IO.File.Exists(fileName))
                     {
                         FileVersionInfo installedfileVersion = FileVersionInfo.GetVersionInfo(fileName);
-                        installedVersion = new Version(installedfileVersion.ProductMajorPart, installedfileVersion.ProductMinorPart, installedfileVersion.ProductBuildPart, installedfileVersion.ProductPrivatePart);
+                        installedVersion = new System.Version(installedfileVersion.ProductMajorPart, installedfileVersion.ProductMinorPart, installedfileVersion.ProductBuildPart, installedfileVersion.ProductPrivatePart);
                     }
                     else
                     {
                         if (currentVersion.MustExist)
                             continue;
                         else
-                            installedVersion = new Version(0, 0, 0, 0);
+                            installedVersion = new System.Version(0, 0, 0, 0);
                     }
 
-                    Version availableVersion;
-                    if (!Version.TryParse(currentVersion.AvailableVersion, out availableVersion))
-                        availableVersion = new Version(0, 0, 0, 0);
+                    System.Version availableVersion;
+                    if (!System.Version.TryParse(currentVersion.AvailableVersion, out availableVersion))
+                        availableVersion = new System.Version(0, 0, 0, 0);
                     if (installedVersion < availableVersion)
                         availableUpdates.Add(currentVersion);
                 }

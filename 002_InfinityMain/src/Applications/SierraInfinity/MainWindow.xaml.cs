@@ -107,7 +107,7 @@ namespace InfinitySeven
         public MainWindow()
         {
             Logger.LogMessage(
-                string.Format(CultureInfo.InvariantCulture, Properties.Resources.SierraInfinityStartup_NT, "7.1.0.0"),
+                string.Format(CultureInfo.InvariantCulture, Properties.Resources.JalsanixInfinityStartup_NT, "7.1.0.0"),
                 LogTypes.Success);
             FirearmList = new List<Firearm>();
 
@@ -830,6 +830,7 @@ namespace InfinitySeven
         private void ActivationPageClosed(object sender, EventArgs e)
         {
             activationPage = null;
+            MainUIContent.IsEnabled = true;
         }
 
         /// <summary>
