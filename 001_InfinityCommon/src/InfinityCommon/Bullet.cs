@@ -215,18 +215,16 @@ namespace InfinityCommon
         while (points != null && yard <= MaximumRange && yard * 3.0 <= nextX)
         {
           var f = (yard * 3.0 - x) / (nextX - x);
-          var pointVx = vx + (f * (nextVx - vx));
-          var pointVy = vy + (f * (nextVy - vy));
-          var pointVz = vz + (f * (nextVz - vz));
-          var pointSpeed = Math.Sqrt((pointVx * pointVx) + (pointVy * pointVy) + (pointVz * pointVz));
-          points.Add(new Trajectory
+          var point = new Trajectory
           {
             Position = new Position(yard, (y + (f * (nextY - y))) * 12.0, (z + (f * (nextZ - z))) * 12.0),
-            Velocity = new Vector(pointVx, pointVy, pointVz),
-            TimeOfFlight = time + (f * step),
-            EnergyFootPounds = Weight * pointSpeed * pointSpeed / (2.0 * StandardGravity * GrainsPerPound),
-            MomentumPoundFootSecond = Weight * pointSpeed / GrainsPerPound
-          });
+            Velocity = new Vector(vx + (f * (nextVx - vx)), vy + (f * (nextVy - vy)), vz + (f * (nextVz - vz))),
+            TimeOfFlight = time + (f * step)
+          };
+          var pointSpeed = point.TotalVelocity.FeetPerSecond;
+          point.EnergyFootPounds = Weight * pointSpeed * pointSpeed / (2.0 * StandardGravity * GrainsPerPound);
+          point.MomentumPoundFootSecond = Weight * pointSpeed / GrainsPerPound;
+          points.Add(point);
           yard++;
         }
 
