@@ -34,7 +34,8 @@ namespace InfinityCommon.Tests
             data.Save();
             data.SetSetting("Recovery", "Value", 2);
             data.Save();
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            // AppData keeps its file in the assembly's store: .NET Framework has an application store only under ClickOnce.
+            using (var store = IsolatedStorageFile.GetUserStoreForAssembly())
             using (var stream = store.OpenFile("AppData.xml", FileMode.Create))
             {
                 var damaged = Encoding.Unicode.GetBytes("<AppData><PageSettings>");

@@ -234,7 +234,7 @@ namespace InfinityCommon
 			
 			try
 			{
-				IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
+				IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForAssembly();
 
 				using (IsolatedStorageFileStream fs = new IsolatedStorageFileStream("AppData.xml", FileMode.Open, FileAccess.Read, FileShare.Read, isoStore))
 				{
@@ -291,7 +291,7 @@ namespace InfinityCommon
 			}
 			catch (Exception)
 			{
-				IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
+				IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForAssembly();
 
 				if (isoStore.FileExists("AppData.xml"))
 				{
@@ -317,7 +317,7 @@ namespace InfinityCommon
 		public void Save()
 		{
 			DataContractSerializer ser = new DataContractSerializer(typeof(AppData));
-			IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
+			IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForAssembly();
 
 			if (isoStore.FileExists("AppData.old"))
 			{

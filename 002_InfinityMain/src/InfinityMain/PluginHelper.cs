@@ -237,6 +237,7 @@ namespace InfinitySeven
                                 client.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                                 client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ClientOnDownloadProgressChanged);
                                 reportProgress = 10;
+                                System.IO.Directory.CreateDirectory(AppRoot);
                                 client.DownloadFileAsync(new Uri(serverpath), AppRoot + c);
                             }
                             catch (WebException) { }

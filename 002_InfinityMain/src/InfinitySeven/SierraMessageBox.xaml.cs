@@ -102,14 +102,18 @@ namespace InfinitySeven
         }
 
         /// <summary>
-        /// Closing the message cancels it; the window is kept for its owner to hide.
+        /// Closing the shown message cancels it; the window is kept for its owner to hide.
+        /// A hidden message closing with the application answers nothing.
         /// </summary>
         /// <param name="e">The event data.</param>
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
-            e.Cancel = true;
-            this.Answer(SierraMessageBoxResult.Cancel);
+            if (this.IsVisible)
+            {
+                e.Cancel = true;
+                this.Answer(SierraMessageBoxResult.Cancel);
+            }
         }
 
         /// <summary>

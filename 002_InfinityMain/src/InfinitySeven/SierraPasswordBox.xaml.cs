@@ -157,14 +157,18 @@ namespace InfinitySeven
         }
 
         /// <summary>
-        /// Closing the dialog answers Close; the window is kept for its owner to show again.
+        /// Closing the shown dialog answers Close; the window is kept for its owner to show again.
+        /// A hidden dialog closing with the application answers nothing.
         /// </summary>
         /// <param name="e">The event data.</param>
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
-            e.Cancel = true;
-            this.Answer(PasswordResult.Close);
+            if (this.IsVisible)
+            {
+                e.Cancel = true;
+                this.Answer(PasswordResult.Close);
+            }
         }
 
         /// <summary>

@@ -1275,6 +1275,7 @@ namespace InfinitySeven
                 sierraMessageBox.SierraMessageBoxButtonClicked += SierraMessageBoxSierraMessageBoxButtonClicked;
                 sierraMessageBox.AcceptToolTip = Properties.Resources.PasswordReset;
                 sierraMessageBox.CancelToolTip = Properties.Resources.PasswordExit;
+                return;
             }
 
             if (eventArgs.DialogPasswordResult == PasswordResult.Close)
