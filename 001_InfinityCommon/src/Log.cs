@@ -18,7 +18,7 @@ namespace InfinityCommon
 		private string fileName;
 		private LogLevel logLevels;
 		private long maximumSize;
-		public Log() : this(null, 40960, LogLevel.Unexpected) { }
+		public Log() : this("Infinity.Log", 40960, LogLevel.Unexpected) { }
 		public Log(string fileName, int maximumSize, LogLevel logLevels)
 		{
 			this.lockObject = new object();

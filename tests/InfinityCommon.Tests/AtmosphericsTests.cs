@@ -35,6 +35,16 @@ namespace InfinityCommon.Tests
         }
 
         [Fact]
+        public void MetricPressureGivesTheSameAirAsItsEnglishEquivalent()
+        {
+            var metric = new FiringPoint(new Atmospherics(15, UnitType.Metric, 50, 762, UnitType.Metric, new Distance(DistanceUnit.Meters, 0)));
+            var english = new FiringPoint(new Atmospherics(59, UnitType.English, 50, 30, UnitType.English, new Distance(DistanceUnit.Feet, 0)));
+
+            Assert.Equal(english.Pressure, metric.Pressure, 2);
+            Assert.Equal(english.DensityRatio, metric.DensityRatio, 3);
+        }
+
+        [Fact]
         public void AFiringPointNeedsAnAtmosphere()
         {
             Assert.Throws<SierraException>(() => new FiringPoint(null));

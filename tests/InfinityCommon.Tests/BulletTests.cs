@@ -49,6 +49,7 @@ namespace InfinityCommon.Tests
             Assert.Equal(-1.5, muzzle.Position.Y, 6);
             Assert.InRange(muzzle.EnergyFootPounds, 2915, 2935);
             Assert.InRange(muzzle.MomentumPoundFootSecond, 67.1, 67.3);
+            Assert.InRange(muzzle.MomentumNewtonMeterSecond, 9.28, 9.30);
             Assert.InRange(zero.Position.Y, -0.25, 0.25);
             Assert.Equal(500, far.Position.X);
             Assert.InRange(far.Position.Y, -58, -48);

@@ -45,6 +45,8 @@ namespace InfinityCommon.Tests
             Assert.True(new Manufacturer { Name = "Sierra" } == sierra);
             Assert.Equal(-1, Manufacturer.Compare(null, sierra));
             Assert.Equal(1, sierra.CompareTo(null));
+            Assert.Equal("sieRRA", Manufacturer.MakeLegalVariableName("SIERRA", true));
+            Assert.Equal("bc", Manufacturer.MakeLegalVariableName("BC", true));
 
             var shortBarrel = new MuzzleVelocity { BarrelLength = 20, Velocity = 2900 };
             var longBarrel = new MuzzleVelocity { BarrelLength = 24, Velocity = 2700 };

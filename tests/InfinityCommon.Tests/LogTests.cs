@@ -30,6 +30,21 @@ namespace InfinityCommon.Tests
         }
 
         [Fact]
+        public void TheDefaultLogWritesUnexpectedMessages()
+        {
+            string fileName;
+            using (var log = new Log())
+            {
+                fileName = log.FileName;
+                log.LogMessage("unexpected", LogTypes.Unexpected);
+            }
+
+            var text = File.ReadAllText(fileName);
+            File.Delete(fileName);
+            Assert.Contains("unexpected", text);
+        }
+
+        [Fact]
         public void OldestLinesAreTrimmedOncePastTheMaximumSize()
         {
             string fileName;

@@ -21,6 +21,10 @@ namespace InfinityCommon.Tests
             Assert.Equal(200, range.Value, 9);
             Assert.Throws<DivideByZeroException>(() => range / new Distance(DistanceUnit.Feet, 0));
             Assert.Throws<NotSupportedException>(() => range.SetUnits = DistanceUnit.Meters);
+
+            var unset = new Distance { Meters = 100 };
+            Assert.Equal(DistanceUnit.Meters, unset.SetUnits);
+            Assert.Equal(109.3611, unset.Yards, 4);
         }
 
         [Fact]

@@ -40,5 +40,24 @@ namespace InfinityCommon.Tests
             Assert.Equal(9, wind.Hours);
             Assert.Equal(-14.6667, wind.Crosswind, 4);
         }
+
+        [Fact]
+        public void AListenerThatRereadsTheCrosswindIsToldOnceOfAChange()
+        {
+            var wind = From(3, 10);
+            var told = 0;
+            wind.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Wind.Crosswind) && ++told < 5)
+                {
+                    Assert.Equal(14.6667, wind.Crosswind, 4);
+                }
+            };
+
+            Assert.Equal(14.6667, wind.Crosswind, 4);
+            Assert.Equal(1, told);
+            Assert.Equal(14.6667, wind.Crosswind, 4);
+            Assert.Equal(1, told);
+        }
     }
 }

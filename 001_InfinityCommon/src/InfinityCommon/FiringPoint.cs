@@ -78,7 +78,7 @@ namespace InfinityCommon
       if (atmospherics != null)
       {
         Altitude = atmospherics.Altitude.Feet;
-        Pressure = atmospherics.Pressure;
+        Pressure = atmospherics.PressureUnits == UnitType.English ? atmospherics.Pressure : atmospherics.Pressure * Constants.ConvertMillimetersToInches;
         Humidity = atmospherics.Humidity;
         Temperature = atmospherics.TemperatureEnglish;
         Factor = 0.0;

@@ -125,7 +125,7 @@ namespace InfinityCommon {
         }
 
         public double MomentumNewtonMeterSecond {
-            get { return MomentumPoundFootSecond*1.355817948331888200; }
+            get { return MomentumPoundFootSecond*0.138254954376; }
         }
 
         public double MomentumPoundFootSecond {

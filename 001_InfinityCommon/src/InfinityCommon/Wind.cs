@@ -195,9 +195,9 @@ namespace InfinityCommon
                 if (this.isWindRecalculationRequired)
                 {
                     this.CalculateWind();
+                    this.OnPropertyChanged(nameof(this.Crosswind));
                 }
 
-                this.OnPropertyChanged(nameof(this.Crosswind));
                 return this.crosswind;
             }
         }

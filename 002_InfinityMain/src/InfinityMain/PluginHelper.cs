@@ -185,11 +185,11 @@ namespace InfinitySeven
             IsSuite = System.IO.File.Exists(diff);
             
             FirePluginLoading("Checking for updates...");
-            address = "http://updates.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
+            address = "https://updates.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
             var currentVerions = ReadVersionList(address);
             if (currentVerions == null)
             {
-                address = "http://mirror.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
+                address = "https://mirror.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
                 currentVerions = ReadVersionList(address);
             }
 
@@ -262,6 +262,13 @@ namespace InfinitySeven
 
         static void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                FirePluginLoading("Download Failed");
+                LoadPlugInsInternal(ApplicationInterface);
+                return;
+            }
+
             FirePluginLoading("Download Complete. Launching Installer");
             string companyName = ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute), false)).Company;
             companyName = companyName.Replace(" ", "_");

@@ -64,7 +64,8 @@ namespace InfinityCommon
             if (privateName)
             {
                 string str = name.ToLower(CultureInfo.CurrentCulture);
-                name = str.Substring(0, 3) + name.Substring(3);
+                int length = Math.Min(3, name.Length);
+                name = str.Substring(0, length) + name.Substring(length);
             }
             return name;
         }

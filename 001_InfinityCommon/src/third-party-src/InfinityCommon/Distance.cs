@@ -641,6 +641,11 @@ namespace InfinityCommon
         /// <param name="d">The d.</param>
         private void SetLengthMeasurement(DistanceUnit c, double d)
         {
+            if (this.units == DistanceUnit.Unknown)
+            {
+                this.units = c;
+            }
+
             this.lengthValue = (this.units != c) ? (d * ConversionFactors[(int)c][(int)this.units]) : d;
         }
     }
