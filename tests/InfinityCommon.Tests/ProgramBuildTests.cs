@@ -16,7 +16,7 @@ namespace InfinityCommon.Tests
     public class ProgramBuildTests
     {
         /// <summary>
-        /// The program's build folder: tests/InfinityCommon.Tests/bin/&lt;configuration&gt;/net10.0/ leads to 002_InfinityMain/bin/&lt;configuration&gt;/net48.
+        /// The program's build folder: tests/InfinityCommon.Tests/bin/&lt;configuration&gt;/net10.0/ leads to InfinitySeven/bin/&lt;configuration&gt;/net48.
         /// </summary>
         private static readonly string folder = BuildFolder();
 
@@ -80,7 +80,7 @@ namespace InfinityCommon.Tests
         {
             var testFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
             var root = testFolder.Parent.Parent.Parent.Parent.Parent.FullName;
-            return Path.Combine(root, "002_InfinityMain", "bin", testFolder.Parent.Name, "net48");
+            return Path.Combine(root, "InfinitySeven", "bin", testFolder.Parent.Name, "net48");
         }
 
         /// <summary>
