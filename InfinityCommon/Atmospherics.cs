@@ -131,38 +131,38 @@ namespace InfinityCommon {
 
         private void ComputeParameters() {
             WaterVaporPressure = 0;
-            double tC = TemperatureEnglish;
-            if (tC < 0) {
+            double temperature = TemperatureEnglish;
+            if (temperature < 0) {
                 WaterVaporPressure = 0;
             }
-            if (tC >= 0) {
-                WaterVaporPressure = 0.0377 + 0.00138*tC + 0.0000958*tC.Pow(2);
+            if (temperature >= 0) {
+                WaterVaporPressure = 0.0377 + 0.00138*temperature + 0.0000958*temperature.Pow(2);
             }
-            if (tC >= 40) {
-                WaterVaporPressure = 0.2478 + 0.0081*(tC - 40) + 0.0002825*(tC - 40).Pow(2);
+            if (temperature >= 40) {
+                WaterVaporPressure = 0.2478 + 0.0081*(temperature - 40) + 0.0002825*(temperature - 40).Pow(2);
             }
-            if (tC >= 80) {
-                WaterVaporPressure = 1.0323 + 0.03004*(tC - 80) + 0.000754*(tC - 80).Pow(2);
+            if (temperature >= 80) {
+                WaterVaporPressure = 1.0323 + 0.03004*(temperature - 80) + 0.000754*(temperature - 80).Pow(2);
             }
 
-            bool p;
-            bool t;
+            bool standardPressure;
+            bool standardTemperature;
 
             if (PressureUnits == UnitType.English) {
-                p = (Pressure - 29.53).Abs() < double.Epsilon;
+                standardPressure = (Pressure - 29.53).Abs() < double.Epsilon;
             }
             else {
-                p = (Pressure - 750).Abs() < double.Epsilon;
+                standardPressure = (Pressure - 750).Abs() < double.Epsilon;
             }
 
             if (TemperatureUnits == UnitType.English) {
-                t = (TemperatureEnglish - 59).Abs() < double.Epsilon;
+                standardTemperature = (TemperatureEnglish - 59).Abs() < double.Epsilon;
             }
             else {
-                t = (TemperatureMetric - 15).Abs() < double.Epsilon;
+                standardTemperature = (TemperatureMetric - 15).Abs() < double.Epsilon;
             }
 
-            StandardAtmosphere = (Humidity - 78).Abs() < double.Epsilon && p && t && AllowStandardAtmosphere;
+            StandardAtmosphere = (Humidity - 78).Abs() < double.Epsilon && standardPressure && standardTemperature && AllowStandardAtmosphere;
             AltitudeAdjustedTemperature = Temperature - (0.003566*Altitude.Feet);
         }
     }

@@ -272,8 +272,7 @@ namespace InfinityCommon
                 throw new ArgumentNullException("distance2");
             }
 
-            var result = new Distance(distance1.SetUnits, distance1.lengthValue + distance2.CalculateLengthMeasurement(distance1.SetUnits));
-            return result;
+            return new Distance(distance1.SetUnits, distance1.lengthValue + distance2.CalculateLengthMeasurement(distance1.SetUnits));
         }
 
         /// <summary>
@@ -576,9 +575,7 @@ namespace InfinityCommon
         /// <returns>true or false</returns>
         public override bool Equals(object obj)
         {
-            Distance c = obj as Distance;
-
-            return this.AreEqual(c);
+            return this.AreEqual(obj as Distance);
         }
 
         /// <summary>
@@ -602,51 +599,51 @@ namespace InfinityCommon
         /// <summary>
         /// Checks whethe the objects are equal.
         /// </summary>
-        /// <param name="c">The c.</param>
+        /// <param name="other">The other distance.</param>
         /// <returns>true or false</returns>
-        private bool AreEqual(Distance c)
+        private bool AreEqual(Distance other)
         {
-            if ((object)c == null)
+            if ((object)other == null)
             {
                 return false;
             }
 
-            if (this.SetUnits == c.SetUnits)
+            if (this.SetUnits == other.SetUnits)
             {
-                return Math.Abs(this.lengthValue - c.lengthValue) < double.Epsilon;
+                return Math.Abs(this.lengthValue - other.lengthValue) < double.Epsilon;
             }
 
-            return 0.000000000100 > Math.Abs(this.lengthValue - c.CalculateLengthMeasurement(this.units));
+            return Constants.Epsilon > Math.Abs(this.lengthValue - other.CalculateLengthMeasurement(this.units));
         }
 
         /// <summary>
         /// Calculates the length measurement.
         /// </summary>
-        /// <param name="c">The c.</param>
+        /// <param name="unit">The unit.</param>
         /// <returns>length measurement</returns>
-        private double CalculateLengthMeasurement(DistanceUnit c)
+        private double CalculateLengthMeasurement(DistanceUnit unit)
         {
-            if (this.units == c)
+            if (this.units == unit)
             {
                 return this.lengthValue;
             }
 
-            return this.lengthValue * ConversionFactors[(int)this.units][(int)c];
+            return this.lengthValue * ConversionFactors[(int)this.units][(int)unit];
         }
 
         /// <summary>
         /// Sets the length measurement.
         /// </summary>
-        /// <param name="c">The c.</param>
-        /// <param name="d">The d.</param>
-        private void SetLengthMeasurement(DistanceUnit c, double d)
+        /// <param name="unit">The unit of the value.</param>
+        /// <param name="value">The value.</param>
+        private void SetLengthMeasurement(DistanceUnit unit, double value)
         {
             if (this.units == DistanceUnit.Unknown)
             {
-                this.units = c;
+                this.units = unit;
             }
 
-            this.lengthValue = (this.units != c) ? (d * ConversionFactors[(int)c][(int)this.units]) : d;
+            this.lengthValue = (this.units != unit) ? (value * ConversionFactors[(int)unit][(int)this.units]) : value;
         }
     }
 }

@@ -10,30 +10,30 @@ namespace InfinityCommon
 {
     public static class EncryptionHelper
     {
-        private static readonly byte[] bt = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-        private static SecureString ss;
-        static SecureString GetSecureString()
+        private static readonly byte[] initializationVector = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+        private static SecureString defaultPassword;
+        static SecureString GetDefaultPassword()
         {
-            if ( ss == null )
+            if ( defaultPassword == null )
             {
-                ss = new SecureString();
-                ss.AppendChar ( 'K' );
-                ss.AppendChar ( 'e' );
-                ss.AppendChar ( 'y' );
-                ss.AppendChar ( 'P' );
-                ss.AppendChar ( 'l' );
-                ss.AppendChar ( 'a' );
-                ss.AppendChar ( 'c' );
-                ss.AppendChar ( 'e' );
-                ss.AppendChar ( 'h' );
-                ss.AppendChar ( 'o' );
-                ss.AppendChar ( 'l' );
-                ss.AppendChar ( 'd' );
-                ss.AppendChar ( 'e' );
-                ss.AppendChar ( 'r' );
-                ss.MakeReadOnly ();
+                defaultPassword = new SecureString();
+                defaultPassword.AppendChar ( 'K' );
+                defaultPassword.AppendChar ( 'e' );
+                defaultPassword.AppendChar ( 'y' );
+                defaultPassword.AppendChar ( 'P' );
+                defaultPassword.AppendChar ( 'l' );
+                defaultPassword.AppendChar ( 'a' );
+                defaultPassword.AppendChar ( 'c' );
+                defaultPassword.AppendChar ( 'e' );
+                defaultPassword.AppendChar ( 'h' );
+                defaultPassword.AppendChar ( 'o' );
+                defaultPassword.AppendChar ( 'l' );
+                defaultPassword.AppendChar ( 'd' );
+                defaultPassword.AppendChar ( 'e' );
+                defaultPassword.AppendChar ( 'r' );
+                defaultPassword.MakeReadOnly ();
             }
-            return ss;
+            return defaultPassword;
         }
         /// <summary>
         /// Compresses the specifies text using the GZip algorithm
@@ -198,7 +198,7 @@ namespace InfinityCommon
         public static string Decrypt ( byte[] buffer )
         {
             AppData.Instance.Logger.LogMessage ( "EncryptionHelper.Decrypt (byte[]) called processing crypto...", LogTypes.SystemMessage );
-            return Decrypt ( GetSecureString (), buffer  );
+            return Decrypt ( GetDefaultPassword (), buffer  );
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace InfinityCommon
                     try
                     {
                         IntPtr ptrValue = IntPtr.Zero;
-                        byte[] ptrPassword = new byte[password.Length];
+                        byte[] passwordBytes = new byte[password.Length];
 
                         try
                         {
@@ -229,22 +229,22 @@ namespace InfinityCommon
 
                             for ( int i = 0 ; i < password.Length ; i++ )
                             {
-                                ptrPassword[i] = Marshal.ReadByte ( ptrValue, i );
+                                passwordBytes[i] = Marshal.ReadByte ( ptrValue, i );
                             }
 
                             using ( TripleDESCryptoServiceProvider tripleDesCryptoService= new TripleDESCryptoServiceProvider () )
                             using ( var hashMD5Provider = new MD5CryptoServiceProvider () )
                             {
-                                tripleDesCryptoService.Key = hashMD5Provider.ComputeHash ( ptrPassword );
-                                tripleDesCryptoService.IV = bt;
+                                tripleDesCryptoService.Key = hashMD5Provider.ComputeHash ( passwordBytes );
+                                tripleDesCryptoService.IV = initializationVector;
                                 result = Encoding.UTF8.GetString ( Decompress ( tripleDesCryptoService.CreateDecryptor ().TransformFinalBlock ( buffer, 0, buffer.Length ) ) );
                             }
                         }
                         finally
                         {
-                            for ( int i = 0 ; i < ptrPassword.Length ; i++ )
+                            for ( int i = 0 ; i < passwordBytes.Length ; i++ )
                             {
-                                ptrPassword[i] = 0;
+                                passwordBytes[i] = 0;
                             }
 
                             if ( ptrValue != IntPtr.Zero )
@@ -274,7 +274,7 @@ namespace InfinityCommon
             if ( string.IsNullOrEmpty ( input ) )
                 return string.Empty;
 
-            return Encrypt ( GetSecureString (), Encoding.UTF8.GetBytes ( input ) );
+            return Encrypt ( GetDefaultPassword (), Encoding.UTF8.GetBytes ( input ) );
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace InfinityCommon
         public static string Encrypt ( byte[] buffer )
         {
             AppData.Instance.Logger.LogMessage ( "EncryptionHelper.Encrypt (byte[]) called processing crypto...", LogTypes.SystemMessage );
-            return Encrypt ( GetSecureString (), buffer );
+            return Encrypt ( GetDefaultPassword (), buffer );
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace InfinityCommon
                     try
                     {
                         IntPtr ptrValue = IntPtr.Zero;
-                        byte[] ptrPassword = new byte[password.Length];
+                        byte[] passwordBytes = new byte[password.Length];
 
                         try
                         {
@@ -331,26 +331,26 @@ namespace InfinityCommon
 
                             for ( int i = 0 ; i < password.Length ; i++ )
                             {
-                                ptrPassword[i] = Marshal.ReadByte ( ptrValue, i );
+                                passwordBytes[i] = Marshal.ReadByte ( ptrValue, i );
                             }
 
                             using ( TripleDESCryptoServiceProvider tripleDesCryptoService = new TripleDESCryptoServiceProvider () )
                             using ( var hashMD5Provider = new MD5CryptoServiceProvider () )
                             {
-                                tripleDesCryptoService.Key = hashMD5Provider.ComputeHash ( ptrPassword );
-                                for ( int i = 0 ; i < ptrPassword.Length ; i++ )
+                                tripleDesCryptoService.Key = hashMD5Provider.ComputeHash ( passwordBytes );
+                                for ( int i = 0 ; i < passwordBytes.Length ; i++ )
                                 {
-                                    ptrPassword[i] = 0;
+                                    passwordBytes[i] = 0;
                                 }
-                                tripleDesCryptoService.IV = bt;
+                                tripleDesCryptoService.IV = initializationVector;
                                 result = Convert.ToBase64String ( tripleDesCryptoService.CreateEncryptor ().TransformFinalBlock ( buffer, 0, buffer.Length ) );
                             }
                         }
                         finally
                         {
-                            for ( int i = 0 ; i < ptrPassword.Length ; i++ )
+                            for ( int i = 0 ; i < passwordBytes.Length ; i++ )
                             {
-                                ptrPassword[i] = 0;
+                                passwordBytes[i] = 0;
                             }
 
                             if ( ptrValue != IntPtr.Zero )
@@ -377,7 +377,7 @@ namespace InfinityCommon
         public static byte[] GetBytes ( this SecureString securePassword )
         {
             IntPtr ptrValue = IntPtr.Zero;
-            byte[] ptrPassword = null;
+            byte[] passwordBytes = null;
 
             try
             {
@@ -387,10 +387,10 @@ namespace InfinityCommon
                     if ( ptrValue == IntPtr.Zero )
                         throw new InvalidOperationException ( "Invalid password used to convert secure string to byte array." );
 
-                    ptrPassword = new byte[securePassword.Length];
+                    passwordBytes = new byte[securePassword.Length];
                     for ( int i = 0 ; i < securePassword.Length ; i++ )
                     {
-                        ptrPassword[i] = Marshal.ReadByte ( ptrValue, i );
+                        passwordBytes[i] = Marshal.ReadByte ( ptrValue, i );
                     }
                 }
             }
@@ -402,7 +402,7 @@ namespace InfinityCommon
                 }
             }
 
-            return ptrPassword;
+            return passwordBytes;
         }
     }
 }

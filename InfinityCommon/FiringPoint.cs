@@ -82,12 +82,12 @@ namespace InfinityCommon
         Humidity = atmospherics.Humidity;
         Temperature = atmospherics.TemperatureEnglish;
         Factor = 0.0;
-        var num = Temperature - 32.0;
-        var num2 = Altitude * Altitude;
+        var degreesAboveFreezing = Temperature - 32.0;
+        var altitudeSquared = Altitude * Altitude;
         if (atmospherics.StandardAtmosphere)
         {
           Temperature = 59.0 - 0.003566 * Altitude;
-          Factor = (3.8269E-05 * Altitude - 1.49E-10 * num2) * (1.0 - 0.002144 * num + 2.78E-06 * (num * num));
+          Factor = (3.8269E-05 * Altitude - 1.49E-10 * altitudeSquared) * (1.0 - 0.002144 * degreesAboveFreezing + 2.78E-06 * (degreesAboveFreezing * degreesAboveFreezing));
           Pressure = 29.5276 * Math.Exp(-Factor);
           DensityRatio = Math.Exp(-3.02149E-05 * Altitude);
         }
@@ -95,7 +95,7 @@ namespace InfinityCommon
         {
           if (Pressure >= 28.5)
           {
-            Factor = (3.8269E-05 * Altitude - 1.49E-10 * num2) * (1.0 - 0.002144 * num + 2.78E-06 * (num * num));
+            Factor = (3.8269E-05 * Altitude - 1.49E-10 * altitudeSquared) * (1.0 - 0.002144 * degreesAboveFreezing + 2.78E-06 * (degreesAboveFreezing * degreesAboveFreezing));
             Pressure *= Math.Exp(-Factor);
           }
           DensityRatio = 17.654221 * ((Pressure - 0.378 * (atmospherics.Humidity / 100.0) * atmospherics.WaterVaporPressure) / (Temperature + 459.67));

@@ -18,16 +18,16 @@ namespace InfinityCommon
 		private string fileName;
 		private LogLevel logLevels;
 		private long maximumSize;
-		public Log() : this("Infinity.Log", 40960, LogLevel.Unexpected) { }
+		public Log() : this("Infinity.Log", MinLogSize, LogLevel.Unexpected) { }
 		public Log(string fileName, int maximumSize, LogLevel logLevels)
 		{
 			this.lockObject = new object();
 			string folderName = ((AssemblyCompanyAttribute) Attribute.GetCustomAttribute(Assembly.GetCallingAssembly(), typeof(AssemblyCompanyAttribute), false)).Company + "·Sierra";
-			if (!Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), folderName)))
+			if (!Directory.Exists(Path.Combine(Environment.GetFolderPath(LogFolder), folderName)))
 			{
-				Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), folderName));
+				Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(LogFolder), folderName));
 			}
-			this.FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), folderName, fileName);
+			this.FileName = Path.Combine(Environment.GetFolderPath(LogFolder), folderName, fileName);
 			this.MaximumSize = maximumSize;
 			this.LogLevels = logLevels;
 			lock (this.lockObject)

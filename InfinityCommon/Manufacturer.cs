@@ -63,9 +63,9 @@ namespace InfinityCommon
             name = name.Replace("PATTERN_3", "REPLACEMENT_3");
             if (privateName)
             {
-                string str = name.ToLower(CultureInfo.CurrentCulture);
+                string lowerCaseName = name.ToLower(CultureInfo.CurrentCulture);
                 int length = Math.Min(3, name.Length);
-                name = str.Substring(0, length) + name.Substring(length);
+                name = lowerCaseName.Substring(0, length) + name.Substring(length);
             }
             return name;
         }
@@ -241,7 +241,7 @@ namespace InfinityCommon
         /// </param>
         public static bool operator ==(MuzzleVelocity left, MuzzleVelocity right)
         {
-            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals((object)right);
+            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
         }
 
         /// <summary>
@@ -328,8 +328,7 @@ namespace InfinityCommon
         /// <filterpriority>2</filterpriority>
         public override bool Equals(object muzzleVelocity)
         {
-            var muzzleVelocity1 = muzzleVelocity as MuzzleVelocity;
-            return CompareTo(muzzleVelocity1) == 0;
+            return CompareTo(muzzleVelocity as MuzzleVelocity) == 0;
         }
 
         /// <summary>

@@ -29,35 +29,32 @@ namespace InfinityCommon
 
         #region Add
 
-        public static Velocity Add([NotNull] Velocity distance1,[NotNull] Velocity distance2)
+        public static Velocity Add([NotNull] Velocity velocity1,[NotNull] Velocity velocity2)
         {
-            if (distance1 == null) throw new ArgumentNullException("distance1");
-            if (distance2 == null) throw new ArgumentNullException("distance2");
+            if (velocity1 == null) throw new ArgumentNullException("velocity1");
+            if (velocity2 == null) throw new ArgumentNullException("velocity2");
 
-            var temp1 = distance1.GetValue(distance1.SetUnits);
-            var temp2 = distance2.GetValue(distance1.SetUnits);
-
-            return new Velocity(distance1.SetUnits, temp1 + temp2);
+            return new Velocity(velocity1.SetUnits, velocity1.GetValue(velocity1.SetUnits) + velocity2.GetValue(velocity1.SetUnits));
         }
 
         #endregion
 
         #region Plus
 
-        public static Velocity Plus([NotNull] Velocity distance1)
+        public static Velocity Plus([NotNull] Velocity velocity1)
         {
-            if (distance1 == null) throw new ArgumentNullException("distance1");
+            if (velocity1 == null) throw new ArgumentNullException("velocity1");
 
-            return new Velocity(distance1.SetUnits, distance1.Data);
+            return new Velocity(velocity1.SetUnits, velocity1.Data);
         }
 
         #endregion
 
         #region Operators
 
-        public static Velocity operator +(Velocity distance1, Velocity distance2)
+        public static Velocity operator +(Velocity velocity1, Velocity velocity2)
         {
-            return Add(distance1, distance2);
+            return Add(velocity1, velocity2);
         }
 
         public static bool operator ==(Velocity velocity1, Velocity velocity2)
@@ -72,9 +69,9 @@ namespace InfinityCommon
             return !(velocity1 == velocity2);
         }
 
-        public static Velocity operator +(Velocity distance1)
+        public static Velocity operator +(Velocity velocity1)
         {
-            return Plus(distance1);
+            return Plus(velocity1);
         }
 
         #endregion
@@ -232,9 +229,9 @@ namespace InfinityCommon
         {
             if (velocity == null || GetType() != velocity.GetType()) return false;
 
-            var formatted = (Velocity) velocity;
+            var other = (Velocity) velocity;
 
-            return Math.Abs(formatted.GetValue(SetUnits) - this.amount) < double.Epsilon;
+            return Math.Abs(other.GetValue(SetUnits) - this.amount) < double.Epsilon;
         }
 
         #endregion

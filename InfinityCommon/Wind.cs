@@ -214,21 +214,21 @@ namespace InfinityCommon
 
             set
             {
-                double hour1 = 0;
-                double hour2 = 0;
+                double clockHours = 0;
+                double clockMinutes = 0;
 
-                hour1 = ((int)(value / 30.0));
-                hour2 = (value - (hour1 * 30.0)) / 50.0;
+                clockHours = ((int)(value / 30.0));
+                clockMinutes = (value - (clockHours * 30.0)) / 50.0;
 
-                if (Math.Abs(hour1) < double.Epsilon)
+                if (Math.Abs(clockHours) < double.Epsilon)
                 {
-                    hour1 = 12;
+                    clockHours = 12;
                 }
 
-                this.directionAngle = hour1 + hour2;
+                this.directionAngle = clockHours + clockMinutes;
 
-                this.Hours = (int)hour1;
-                this.Minutes = (int)(hour2 * 100);
+                this.Hours = (int)clockHours;
+                this.Minutes = (int)(clockMinutes * 100);
 
                 this.direction = value;
                 this.isWindRecalculationRequired = true;
@@ -412,25 +412,23 @@ namespace InfinityCommon
         /// <param name = "angle">The angle.</param>
         public static double ConvertAngleToClock(double angle)
         {
-            double hour1 = 0;
-            double hour2 = 0;
+            double clockHours = 0;
+            double clockMinutes = 0;
 
             if (angle >= 360)
             {
                 angle -= 360;
             }
 
-            hour1 = ((int)(angle / 30.0));
-            hour2 = (angle - (hour1 * 30.0)) / 50.0;
+            clockHours = ((int)(angle / 30.0));
+            clockMinutes = (angle - (clockHours * 30.0)) / 50.0;
 
-            if (Math.Abs(hour1) < double.Epsilon)
+            if (Math.Abs(clockHours) < double.Epsilon)
             {
-                hour1 = 12;
+                clockHours = 12;
             }
 
-            var result = hour1 + hour2;
-
-            return result;
+            return clockHours + clockMinutes;
         }
 
         /// <summary>
@@ -568,28 +566,28 @@ namespace InfinityCommon
 
                 if (angle <= 90)
                 {
-                    angleInRadians = 0.017453292519943295 * angle;
+                    angleInRadians = Constants.PiDividedBy180 * angle;
                     this.tailwind = -this.HorizontalVelocity.FeetPerSecond * Math.Cos(angleInRadians);
                     this.crosswind = this.HorizontalVelocity.FeetPerSecond * Math.Sin(angleInRadians);
                 }
                 else if (angle <= 180)
                 {
                     angle = 180 - angle;
-                    angleInRadians = 0.017453292519943295 * angle;
+                    angleInRadians = Constants.PiDividedBy180 * angle;
                     this.tailwind = this.HorizontalVelocity.FeetPerSecond * Math.Cos(angleInRadians);
                     this.crosswind = this.HorizontalVelocity.FeetPerSecond * Math.Sin(angleInRadians);
                 }
                 else if (angle <= 270)
                 {
                     angle = angle - 180;
-                    angleInRadians = 0.017453292519943295 * angle;
+                    angleInRadians = Constants.PiDividedBy180 * angle;
                     this.tailwind = this.HorizontalVelocity.FeetPerSecond * Math.Cos(angleInRadians);
                     this.crosswind = -this.HorizontalVelocity.FeetPerSecond * Math.Sin(angleInRadians);
                 }
                 else if (angle <= 360)
                 {
                     angle = 360 - angle;
-                    angleInRadians = 0.017453292519943295 * angle;
+                    angleInRadians = Constants.PiDividedBy180 * angle;
                     this.tailwind = -this.HorizontalVelocity.FeetPerSecond * Math.Cos(angleInRadians);
                     this.crosswind = -this.HorizontalVelocity.FeetPerSecond * Math.Sin(angleInRadians);
                 }
