@@ -50,31 +50,31 @@ namespace InfinitySeven
         {
             var isDirty = false;
             // The following fixes some bug somewhere that didn't set these settings properly.
-            var maximumLogSize = 40 * 1024;
+            var maximumLogSize = Log.MinLogSize;
             var logLevel = LogLevel.None;
             var maxSize = (int?) GetSetting("MaximumLogSize");
-            var logLvl = (LogLevel?) GetSetting("LogLevel");
+            var logLvl = (LogLevel?) GetSetting(Log.LogLevelKey);
             if (maxSize == null)
             {
                 // This is first time through or the file is corrupt.
-                SetSetting("MaximumLogSize", 40 * 1024);
+                SetSetting("MaximumLogSize", Log.MinLogSize);
                 isDirty = true;
             }
             else
                 maximumLogSize = maxSize.Value;
             if (logLvl == null)
             {
-                SetSetting("LogLevel", LogLevel.None);
+                SetSetting(Log.LogLevelKey, LogLevel.None);
                 isDirty = true;
             }
             else
                 logLevel = logLvl.Value;
             var isLogSettingSmall = false;
             // Must make sure maximumLogSize in settings file is not too small. This logic handles that.
-            if (maximumLogSize < 40*1024)
+            if (maximumLogSize < Log.MinLogSize)
             {
                 isLogSettingSmall = true;
-                maximumLogSize = 40*1024;
+                maximumLogSize = Log.MinLogSize;
             }
             if (isDirty)
                 SaveSettings();
@@ -83,19 +83,19 @@ namespace InfinitySeven
             SingleInstance.Create("SierraInfinity", this);
             Logger.LogMessage(InfinitySeven.Properties.Resources.AppLogFileOpened_NT, LogTypes.Info);
             if (isLogSettingSmall)
-                Logger.LogMessage(InfinitySeven.Properties.Resources.AppLogSizeUpdated_NT + (40*1024).ToString(CultureInfo.InvariantCulture), LogTypes.Info);
+                Logger.LogMessage(InfinitySeven.Properties.Resources.AppLogSizeUpdated_NT + Log.MinLogSize.ToString(CultureInfo.InvariantCulture), LogTypes.Info);
 
             base.OnStartup(e);
         }
 
         static private object GetSetting(string key)
         {
-            return AppData.Instance.GetSetting("SierraAppSettings", key);
+            return AppData.Instance.GetSetting(Constants.AppSettingsContext, key);
         }
 
         static private void SetSetting(string key, object value)
         {
-            AppData.Instance.SetSetting("SierraAppSettings", key, value);
+            AppData.Instance.SetSetting(Constants.AppSettingsContext, key, value);
         }
 
         private void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
@@ -116,18 +116,18 @@ namespace InfinitySeven
             e.Handled = true;
 
             // If log level is not set or is None, give the user the option to raise the log level.
-            var logLevel = (LogLevel?)GetSetting("LogLevel");
+            var logLevel = (LogLevel?)GetSetting(Log.LogLevelKey);
             var allowEscalation = logLevel == null || logLevel.Value == LogLevel.None;
             // At this point, we can't allow the application to keep going because it might corrupt data, duplicate data, etc.
             MessageBoxButton button = allowEscalation ? MessageBoxButton.YesNo : MessageBoxButton.OK;
 
             var info = allowEscalation ? InfinitySeven.Properties.Resources.AppLogCriticalErrorLoggingInfo1 : InfinitySeven.Properties.Resources.AppLogCriticalErrorLoggingInfo2;
-            var mbErrorBuilder = InfinitySeven.Properties.Resources.AppLogCriticalError1 + info + InfinitySeven.Properties.Resources.AppLogCriticalError2;
+            var errorFormat = InfinitySeven.Properties.Resources.AppLogCriticalError1 + info + InfinitySeven.Properties.Resources.AppLogCriticalError2;
             var logFileName = Logger != null ? Logger.FileName : InfinitySeven.Properties.Resources.LogAppLoggerFileNameUnknown;
-            var message2 = string.Format(CultureInfo.InvariantCulture, mbErrorBuilder, logFileName,AppData.Instance.AppDataFilePath);
-            if (MessageBox.Show(message2, InfinitySeven.Properties.Resources.ApplicationError, button, MessageBoxImage.Stop) == MessageBoxResult.Yes)
+            var errorMessage = string.Format(CultureInfo.InvariantCulture, errorFormat, logFileName,AppData.Instance.AppDataFilePath);
+            if (MessageBox.Show(errorMessage, InfinitySeven.Properties.Resources.ApplicationError, button, MessageBoxImage.Stop) == MessageBoxResult.Yes)
             {
-                SetSetting("LogLevel", (LogLevel) (-1));
+                SetSetting(Log.LogLevelKey, LogLevel.AllMessages);
                 SaveSettings();
             }
             // Exit the application

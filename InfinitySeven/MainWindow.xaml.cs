@@ -107,7 +107,7 @@ namespace InfinitySeven
         public MainWindow()
         {
             Logger.LogMessage(
-                string.Format(CultureInfo.InvariantCulture, Properties.Resources.JalsanixInfinityStartup_NT, "7.1.0.0"),
+                string.Format(CultureInfo.InvariantCulture, Properties.Resources.JalsanixInfinityStartup_NT, Version.FullVersion),
                 LogTypes.Success);
             FirearmList = new List<Firearm>();
 
@@ -200,7 +200,7 @@ namespace InfinitySeven
         /// </summary>
         public string AppFullVersion
         {
-            get { return "7.1.0.0"; }
+            get { return Version.FullVersion; }
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace InfinitySeven
         /// </summary>
         public string AppVersion
         {
-            get { return "7.1"; }
+            get { return Version.DisplayVersion; }
         }
 
         /// <summary>
@@ -289,8 +289,7 @@ namespace InfinitySeven
                     {
                         try
                         {
-                            var temp = new CultureInfo(l.Trim());
-                            supportedLanguages.Add(temp);
+                            supportedLanguages.Add(new CultureInfo(l.Trim()));
                         }
                         catch (Exception exception)
                         {
@@ -340,7 +339,7 @@ namespace InfinitySeven
             ((App)Application.Current).Logger.LogMessage(
                 Properties.Resources.LogAppActivated_NT, LogTypes.Information);
 
-            Activatate();
+            ShowActivationDialog();
         }
 
         /// <summary>
@@ -422,8 +421,8 @@ namespace InfinitySeven
         {
             if (cultureInfo != null)
             {
-                var cultureK = GetSetting(CultureKey) as string;
-                if (cultureK != cultureInfo.ToString())
+                var savedCulture = GetSetting(CultureKey) as string;
+                if (savedCulture != cultureInfo.ToString())
                 {
                     SetSetting(CultureKey, cultureInfo.ToString());
                 }
@@ -520,8 +519,8 @@ namespace InfinitySeven
             int index = 0;
             foreach (var element in PluginHelper.GetPageControlList())
             {
-                var temp = (PluginPage)element;
-                if (temp.Name == pageName)
+                var page = (PluginPage)element;
+                if (page.Name == pageName)
                 {
                     break;
                 }
@@ -536,8 +535,8 @@ namespace InfinitySeven
         {
             foreach (var element in PluginHelper.GetPageControlList())
             {
-                var temp = (PluginPage)element;
-                if (temp.Name == pageName)
+                var page = (PluginPage)element;
+                if (page.Name == pageName)
                 {
                     return true;
                 }
@@ -814,7 +813,7 @@ namespace InfinitySeven
         /// <summary>
         /// For activating the application.
         /// </summary>
-        private void Activatate()
+        private void ShowActivationDialog()
         {
             activationPage = new ActivationDialog(this);
 
@@ -1063,9 +1062,9 @@ namespace InfinitySeven
 
                 PluginHelper.PlugInsLoaded();
 
-                var control = (Storyboard)FindResource("HideStartScreen");
-                control.Completed += HideCompleted;
-                BeginStoryboard(control);
+                var hideStartScreen = (Storyboard)FindResource("HideStartScreen");
+                hideStartScreen.Completed += HideCompleted;
+                BeginStoryboard(hideStartScreen);
 
                 PagesControl.InitializePages();
             }));
@@ -1228,14 +1227,12 @@ namespace InfinitySeven
             if (StartupScreen != null)
             {
                 StartupScreen.InitializePlugin(this);
-                object temp = StartupScreen.StartupControl;
+                StartScreenControl = (UserControl)StartupScreen.StartupControl;
 
-                StartScreenControl = (UserControl)temp;
-
-                var inCode = StartScreenControl.FindResource("Animating") as Storyboard;
-                if (inCode != null)
+                var animation = StartScreenControl.FindResource("Animating") as Storyboard;
+                if (animation != null)
                 {
-                    inCode.Completed += StartAnimationCompleted;
+                    animation.Completed += StartAnimationCompleted;
                 }
 
                 StartScreen.Children.Clear();
@@ -1305,8 +1302,8 @@ namespace InfinitySeven
                 try
                 {
                     string passphrase = (string)GetSetting(UserEncrypted);
-                    string temp = EncryptionHelper.Decrypt(internalPassword, passphrase);
-                    if (temp != UserEncrypted)
+                    string decrypted = EncryptionHelper.Decrypt(internalPassword, passphrase);
+                    if (decrypted != UserEncrypted)
                     {
                         passwordBox.Visibility = Visibility.Visible;
                         passwordBox.WarningText = Properties.Resources.PasswordError;

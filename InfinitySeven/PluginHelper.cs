@@ -99,9 +99,9 @@ namespace InfinitySeven
                             object[] pluginObjects = info.Plugin.GetPluginObjects();
                             if (pluginObjects != null)
                             {
-                                foreach (object obj2 in pluginObjects)
+                                foreach (object pluginObject in pluginObjects)
                                 {
-                                    var element = obj2 as FrameworkElement;
+                                    var element = pluginObject as FrameworkElement;
                                     if (element != null)
                                     {
                                         ButtonControlList.Add(element);
@@ -139,9 +139,9 @@ namespace InfinitySeven
                         if (info.PluginType == PluginType.ControlPage)
                         {
                             object[] pluginObjects = info.Plugin.GetPluginObjects();
-                            foreach (object obj2 in pluginObjects)
+                            foreach (object pluginObject in pluginObjects)
                             {
-                                var element = obj2 as UserControl;
+                                var element = pluginObject as UserControl;
                                 if (element != null)
                                 {
                                     if (string.IsNullOrEmpty(element.Name))
@@ -181,19 +181,19 @@ namespace InfinitySeven
         {
             ApplicationInterface = application;
             Logger = application.Logger;
-            string diff = AppDomain.CurrentDomain.BaseDirectory + "PlugIns/ReloadingManual.dll";
-            IsSuite = System.IO.File.Exists(diff);
+            string suitePlugInPath = AppDomain.CurrentDomain.BaseDirectory + "PlugIns/ReloadingManual.dll";
+            IsSuite = System.IO.File.Exists(suitePlugInPath);
             
             FirePluginLoading("Checking for updates...");
             address = "https://updates.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
-            var currentVerions = ReadVersionList(address);
-            if (currentVerions == null)
+            var currentVersions = ReadVersionList(address);
+            if (currentVersions == null)
             {
                 address = "https://mirror.example/Infinity7Updates/" + (IsSuite ? "Suite/" : "Standard/");
-                currentVerions = ReadVersionList(address);
+                currentVersions = ReadVersionList(address);
             }
 
-            if (CheckForUpdates(currentVerions))
+            if (CheckForUpdates(currentVersions))
             {
                 FirePluginLoading("Found Updates");
                 StringBuilder sb = new StringBuilder();
@@ -228,17 +228,17 @@ namespace InfinitySeven
                         {
                             try
                             {
-                                string c = availableUpdates[0].Installer;
-                                string serverpath = address + c;
+                                string installer = availableUpdates[0].Installer;
+                                string serverpath = address + installer;
                                 string companyName = ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute), false)).Company;
                                 companyName = companyName.Replace(" ", "_");
                                 string AppRoot = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + companyName + "\\";
-                                FirePluginLoading("Downloading " + c);
+                                FirePluginLoading("Downloading " + installer);
                                 client.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                                 client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ClientOnDownloadProgressChanged);
                                 reportProgress = 10;
                                 System.IO.Directory.CreateDirectory(AppRoot);
-                                client.DownloadFileAsync(new Uri(serverpath), AppRoot + c);
+                                client.DownloadFileAsync(new Uri(serverpath), AppRoot + installer);
                             }
                             catch (WebException) { }
                         }
@@ -273,18 +273,18 @@ namespace InfinitySeven
             string companyName = ((AssemblyCompanyAttribute)Attribute.GetCustomAttribute(Assembly.GetExecutingAssembly(), typeof(AssemblyCompanyAttribute), false)).Company;
             companyName = companyName.Replace(" ", "_");
             string AppRoot = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + companyName + "\\";
-            string c = AppRoot + availableUpdates[0].Installer;
+            string installerPath = AppRoot + availableUpdates[0].Installer;
 
             Process exeProcess = Process.Start(new ProcessStartInfo
             {
-                FileName = c,
+                FileName = installerPath,
                 UseShellExecute = true
             });
 
             if (exeProcess != null)
             {
                 exeProcess.EnableRaisingEvents = true;
-                exeProcess.Exited += new EventHandler(p_Exited);
+                exeProcess.Exited += new EventHandler(InstallerExited);
                 
                 FirePluginLoading("Exit Infinity");
             }
@@ -292,7 +292,7 @@ namespace InfinitySeven
                 LoadPlugInsInternal(ApplicationInterface);
         }
 
-        static void p_Exited(object sender, EventArgs e)
+        static void InstallerExited(object sender, EventArgs e)
         {
             LoadPlugInsInternal(ApplicationInterface);
         }
@@ -392,9 +392,9 @@ namespace InfinitySeven
                         }
 
                         var names = new List<string>();
-                        foreach (Lazy<IPlugin, IPlugin2Data> kernel in application.Plugins)
+                        foreach (Lazy<IPlugin, IPlugin2Data> lazyPlugin in application.Plugins)
                         {
-                            IPlugin plugin = kernel.Value;
+                            IPlugin plugin = lazyPlugin.Value;
                             if (plugin != null)
                             {
                                 plugin.InitializePlugin(application);
@@ -407,7 +407,7 @@ namespace InfinitySeven
                                     order = plugInOrder.TabOrder;
                                 }
 
-                                string plugInMessage = string.Format(CultureInfo.InvariantCulture, Resources.AppLoadingPlugin_NT, plugin.PluginName, kernel.Metadata.Type);
+                                string plugInMessage = string.Format(CultureInfo.InvariantCulture, Resources.AppLoadingPlugin_NT, plugin.PluginName, lazyPlugin.Metadata.Type);
                                 FirePluginLoading(plugInMessage);
                                 var info = new PluginInfo { Plugin = plugin, TabOrder = order, PluginType = plugin.PluginType };
                                 PlugInInstances.Add(info);

@@ -78,7 +78,7 @@ namespace InfinitySeven
                     using (var mfs = mmf.CreateViewStream())
                     {
                         var reader = new StreamReader(mfs);
-                        var argss = new System.Collections.Generic.List<string>();
+                        var arguments = new System.Collections.Generic.List<string>();
                         do
                         {
                             var line = reader.ReadLine();
@@ -86,7 +86,7 @@ namespace InfinitySeven
                             {
                                 var arg = line.Replace("\0", String.Empty).Trim();
                                 if (arg.Length > 0)
-                                    argss.Add(arg);
+                                    arguments.Add(arg);
                             }
 
                         } while (reader.EndOfStream == false);

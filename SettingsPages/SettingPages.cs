@@ -72,18 +72,18 @@ namespace SettingsPages
         {
             if (pageList == null)
             {
-                var x = new List<object>();
+                var pages = new List<object>();
                 try
                 {
                     var page = new SettingsPage(this.application, "Settings");
-                    x.Add(page);
+                    pages.Add(page);
                 }
                 catch (Exception ex)
                 {
                     Logger.LogMessage("Exception loading Settings Page : " + ex.Message, LogTypes.Error);
                 }
 
-                pageList = x.ToArray();
+                pageList = pages.ToArray();
             }
 
             if (pageList == null)

@@ -28,7 +28,7 @@ namespace SettingsPages
         /// <summary>
         /// Dependency property for Maximum Log Size.
         /// </summary>
-        public static readonly DependencyProperty MaximumLogSizeProperty = DependencyProperty.Register("MaximumLogSize", typeof(int), typeof(SettingsPage), new PropertyMetadata(40960, LogSizeChanged), ValidateLogSize);
+        public static readonly DependencyProperty MaximumLogSizeProperty = DependencyProperty.Register("MaximumLogSize", typeof(int), typeof(SettingsPage), new PropertyMetadata(Log.MinLogSize, LogSizeChanged), ValidateLogSize);
 
         /// <summary>
         /// The dirty flag.
@@ -78,8 +78,7 @@ namespace SettingsPages
         {
             get
             {
-                var list = new Collection<string> { Properties.Resources.UnitsEnglish, Properties.Resources.UnitsMetric };
-                return list;
+                return new Collection<string> { Properties.Resources.UnitsEnglish, Properties.Resources.UnitsMetric };
             }
         }
 
@@ -89,7 +88,7 @@ namespace SettingsPages
         /// <value>All log levels.</value>
         public Collection<LogLevel> AllLogLevels
         {
-            get { return this.logLevels ?? (this.logLevels = new Collection<LogLevel> { (LogLevel)0, (LogLevel)1, (LogLevel)3, (LogLevel)7, (LogLevel)15, (LogLevel)31, (LogLevel)63, (LogLevel)127, (LogLevel)(-1) }); }
+            get { return this.logLevels ?? (this.logLevels = new Collection<LogLevel> { InfinityCommon.LogLevel.None, InfinityCommon.LogLevel.SystemMessage, InfinityCommon.LogLevel.Exception, InfinityCommon.LogLevel.Critical, InfinityCommon.LogLevel.Unexpected, InfinityCommon.LogLevel.WarningEvent, InfinityCommon.LogLevel.Information, InfinityCommon.LogLevel.Message, InfinityCommon.LogLevel.AllMessages }); }
         }
 
         /// <summary>
@@ -115,8 +114,7 @@ namespace SettingsPages
                     return this.ApplicationObject.SupportedLanguages;
                 }
 
-                var x = new Collection<CultureInfo> { new CultureInfo(string.Empty) };
-                return x;
+                return new Collection<CultureInfo> { new CultureInfo(string.Empty) };
             }
         }
 
@@ -216,7 +214,7 @@ namespace SettingsPages
         /// <returns><c>true</c> if valid, <c>false</c> if invalid.</returns>
         private static bool ValidateLogSize(object value)
         {
-            return (int)value >= 40960;
+            return (int)value >= Log.MinLogSize;
         }
 
         /// <summary>
@@ -234,12 +232,12 @@ namespace SettingsPages
 
             this.internalApplication.ChangeEncryptionSetting(this.UseEncryptionCheckBox.IsChecked == true);
 
-            AppData.Instance.SetSetting("SierraAppSettings", "LogLevel", (LogLevel)this.LogLevelComboBox.SelectedItem);
-            var logSize = Math.Max(40960, this.MaximumLogSize);
+            AppData.Instance.SetSetting(Constants.AppSettingsContext, Log.LogLevelKey, (LogLevel)this.LogLevelComboBox.SelectedItem);
+            var logSize = Math.Max(Log.MinLogSize, this.MaximumLogSize);
             MaximumLogSize = logSize;
-            AppData.Instance.SetSetting("SierraAppSettings", "MaximumLogSize", logSize);
+            AppData.Instance.SetSetting(Constants.AppSettingsContext, "MaximumLogSize", logSize);
             var unit = this.UnitsComboBox1.SelectedIndex == 1 ? UnitType.Metric : UnitType.English;
-            AppData.Instance.SetSetting("SierraAppSettings", "Units", unit);
+            AppData.Instance.SetSetting(Constants.AppSettingsContext, "Units", unit);
 
             SaveSettings();
             this.Dirty = false;
@@ -294,7 +292,7 @@ namespace SettingsPages
                 }
             }
 
-            var logLevel = (LogLevel?)AppData.Instance.GetAppSetting("LogLevel");
+            var logLevel = (LogLevel?)AppData.Instance.GetAppSetting(Log.LogLevelKey);
             var size = (int?)AppData.Instance.GetAppSetting("MaximumLogSize");
             if (logLevel != null)
             {
@@ -303,7 +301,7 @@ namespace SettingsPages
 
             if (size != null)
             {
-                this.MaximumLogSize = size.Value > 40960 ? size.Value : 40960;
+                this.MaximumLogSize = size.Value > Log.MinLogSize ? size.Value : Log.MinLogSize;
             }
 
             var unitsType = ((UnitType?)AppData.Instance.GetAppSetting("Units")) ?? UnitType.English;
