@@ -267,9 +267,7 @@ namespace InfinityCommon
 						fs.Position = 0;
 						StreamReader reader = new StreamReader(fs);
 
-						string xmlContent;
-
-						xmlContent = reader.ReadLine();
+						string xmlContent = reader.ReadLine();
 						xmlContent = xmlContent.Replace("Model", "FtsModel");
 						byte[] byteContent = Encoding.Unicode.GetBytes(xmlContent);
 

@@ -34,9 +34,7 @@ namespace InfinityCommon
 			{
 				if (File.Exists(this.FileName))
 				{
-					FileInfo fileInfo;
-					fileInfo = new FileInfo(this.FileName);
-					this.currentSize = fileInfo.Length;
+					this.currentSize = new FileInfo(this.FileName).Length;
 				}
 				try
 				{
@@ -117,14 +115,12 @@ namespace InfinityCommon
 				{
 					return;
 				}
-				string line;
-				line = string.Format(CultureInfo.InvariantCulture, "{0}[{1}] {2} {3}", this.currentSize > 0 ? "\r\n" : string.Empty, severity.ToString(), DateTime.Now.ToString(), message);
+				string line = string.Format(CultureInfo.InvariantCulture, "{0}[{1}] {2} {3}", this.currentSize > 0 ? "\r\n" : string.Empty, severity.ToString(), DateTime.Now.ToString(), message);
 				lock (this.lockObject)
 				{
 					if (this.currentSize + Encoding.UTF8.GetBytes(line).Length + Encoding.UTF8.GetBytes("[Overwrote Log File]\r\n").Length > this.MaximumSize)
 					{
-						long trimLength;
-						trimLength = this.MaximumSize / 4;
+						long trimLength = this.MaximumSize / 4;
 						if (trimLength < Encoding.UTF8.GetBytes(line).Length)
 						{
 							trimLength = Encoding.UTF8.GetBytes(line).Length * 2;
@@ -138,16 +134,12 @@ namespace InfinityCommon
 							trimLength = Encoding.UTF8.GetBytes(line).Length;
 						}
 						this.stream.Seek(trimLength, SeekOrigin.Begin);
-						byte[] buffer;
-						buffer = new byte[2048];
-						bool found;
-						found = false;
-						int bytesRead;
-						bytesRead = this.stream.Read(buffer, 0, 2048);
+						byte[] buffer = new byte[2048];
+						bool found = false;
+						int bytesRead = this.stream.Read(buffer, 0, 2048);
 						while (bytesRead > 0)
 						{
-							int index;
-							for (index = 0; index < bytesRead; index++)
+							for (int index = 0; index < bytesRead; index++)
 							{
 								if (buffer[index] == '\n')
 								{
@@ -156,7 +148,7 @@ namespace InfinityCommon
 									break;
 								}
 							}
-							if (found == true)
+							if (found)
 							{
 								break;
 							}
@@ -167,8 +159,7 @@ namespace InfinityCommon
 						{
 							this.stream.Seek(trimLength, SeekOrigin.Begin);
 						}
-						FileStream tempStream;
-						tempStream = File.Open(this.FileName + ".temp", FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+						FileStream tempStream = File.Open(this.FileName + ".temp", FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
 						try
 						{
 							bytesRead = this.stream.Read(buffer, 0, 2048);
@@ -193,8 +184,7 @@ namespace InfinityCommon
 						this.stream.Seek(0, SeekOrigin.End);
 						this.currentSize -= trimLength;
 					}
-					byte[] bytes;
-					bytes = Encoding.UTF8.GetBytes(line);
+					byte[] bytes = Encoding.UTF8.GetBytes(line);
 					this.stream.Write(bytes, 0, bytes.Length);
 					this.stream.Flush();
 					this.currentSize += bytes.Length;

@@ -336,7 +336,7 @@ namespace InfinitySeven
         /// </summary>
         public void ActivateInfinity()
         {
-            ((App)Application.Current).Logger.LogMessage(
+            Logger.LogMessage(
                 Properties.Resources.LogAppActivated_NT, LogTypes.Information);
 
             ShowActivationDialog();
@@ -495,7 +495,7 @@ namespace InfinitySeven
 
         public void HelpApplication()
         {
-            ((App)Application.Current).Logger.LogMessage(
+            Logger.LogMessage(
                 Properties.Resources.AppHelpRequest_NT, LogTypes.Debug);
             var current = PagesControl.GetHelpContent();
             HelpWindow.HelpContent.Children.Clear();
@@ -750,7 +750,7 @@ namespace InfinitySeven
         /// </summary>
         public void ShutdownApplication()
         {
-            ((App)Application.Current).Logger.LogMessage(Properties.Resources.LogClosed_NT, LogTypes.Success);
+            Logger.LogMessage(Properties.Resources.LogClosed_NT, LogTypes.Success);
 
             SaveFirearms();
 
