@@ -214,11 +214,8 @@ namespace InfinityCommon
 
             set
             {
-                double clockHours = 0;
-                double clockMinutes = 0;
-
-                clockHours = ((int)(value / 30.0));
-                clockMinutes = (value - (clockHours * 30.0)) / 50.0;
+                double clockHours = ((int)(value / 30.0));
+                double clockMinutes = (value - (clockHours * 30.0)) / 50.0;
 
                 if (Math.Abs(clockHours) < double.Epsilon)
                 {
@@ -412,16 +409,13 @@ namespace InfinityCommon
         /// <param name = "angle">The angle.</param>
         public static double ConvertAngleToClock(double angle)
         {
-            double clockHours = 0;
-            double clockMinutes = 0;
-
             if (angle >= 360)
             {
                 angle -= 360;
             }
 
-            clockHours = ((int)(angle / 30.0));
-            clockMinutes = (angle - (clockHours * 30.0)) / 50.0;
+            double clockHours = ((int)(angle / 30.0));
+            double clockMinutes = (angle - (clockHours * 30.0)) / 50.0;
 
             if (Math.Abs(clockHours) < double.Epsilon)
             {
