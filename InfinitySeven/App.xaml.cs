@@ -90,7 +90,7 @@ namespace InfinitySeven
 
         static private object GetSetting(string key)
         {
-            return AppData.Instance.GetSetting(Constants.AppSettingsContext, key);
+            return AppData.Instance.GetAppSetting(key);
         }
 
         static private void SetSetting(string key, object value)
