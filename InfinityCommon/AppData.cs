@@ -211,7 +211,7 @@ namespace InfinityCommon
 		{
 			if (appData != null)
 			{
-				Instance.Units = appData.Units;
+				Units = appData.Units;
 
 				ActiveBullets.Clear();
 
@@ -234,8 +234,7 @@ namespace InfinityCommon
 			
 			try
 			{
-				IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForAssembly();
-
+				using (IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForAssembly())
 				using (IsolatedStorageFileStream fs = new IsolatedStorageFileStream("AppData.xml", FileMode.Open, FileAccess.Read, FileShare.Read, isoStore))
 				{
 					try
@@ -267,13 +266,13 @@ namespace InfinityCommon
 						fs.Position = 0;
 						StreamReader reader = new StreamReader(fs);
 
-						string xmlContent = reader.ReadLine();
+						string xmlContent = reader.ReadToEnd();
 						xmlContent = xmlContent.Replace("Model", "FtsModel");
 						byte[] byteContent = Encoding.Unicode.GetBytes(xmlContent);
 
 						using (MemoryStream memStream = new MemoryStream(byteContent))
 						{
-							StreamReader memReader = new StreamReader(memStream);
+							StreamReader memReader = new StreamReader(memStream, Encoding.Unicode);
 							XmlTextReader xmlReader = new XmlTextReader(memReader);
 							xmlReader.XmlResolver = null;
 							AppData tempAppData = ser.ReadObject(xmlReader) as AppData;
@@ -300,6 +299,8 @@ namespace InfinityCommon
 				{
 					isoStore.MoveFile("AppData.old", "AppData.xml");
 				}
+
+				isoStore.Close();
 
 				if (serializerInitialized)
 				{
@@ -430,7 +431,7 @@ namespace InfinityCommon
 		{
 			string keyName = contextName + "-" + key;
 
-			if (!PageSettings.ContainsKey(keyName) || PageSettings[keyName] != value)
+			if (!PageSettings.ContainsKey(keyName) || !Equals(PageSettings[keyName], value))
 			{
 				PageSettings[keyName] = value;
 				SettingsDirty = true;

@@ -163,7 +163,7 @@ namespace InfinityCommon {
             }
 
             StandardAtmosphere = (Humidity - 78).Abs() < double.Epsilon && standardPressure && standardTemperature && AllowStandardAtmosphere;
-            AltitudeAdjustedTemperature = Temperature - (0.003566*Altitude.Feet);
+            AltitudeAdjustedTemperature = TemperatureEnglish - (0.003566*Altitude.Feet);
         }
     }
 }

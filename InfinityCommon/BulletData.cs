@@ -75,7 +75,7 @@ namespace InfinityCommon {
           return _nameNoCaliber;
 
         int start = Name.IndexOf (" ", StringComparison.Ordinal) + 4;
-        if (start < 4)
+        if (start < 4 || start > Name.Length)
           start = 0;
 
         int end = Name.IndexOf ("-", StringComparison.Ordinal) + 1;

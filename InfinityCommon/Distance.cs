@@ -584,7 +584,7 @@ namespace InfinityCommon
         /// <returns>Integer value</returns>
         public override int GetHashCode()
         {
-            return this.lengthValue.GetHashCode() ^ this.units.GetHashCode();
+            return Math.Round(this.Inches, 6).GetHashCode();
         }
 
         /// <summary>

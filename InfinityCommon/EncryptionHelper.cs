@@ -11,27 +11,28 @@ namespace InfinityCommon
     public static class EncryptionHelper
     {
         private static readonly byte[] initializationVector = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-        private static SecureString defaultPassword;
+        private static volatile SecureString defaultPassword;
         static SecureString GetDefaultPassword()
         {
             if ( defaultPassword == null )
             {
-                defaultPassword = new SecureString();
-                defaultPassword.AppendChar ( 'K' );
-                defaultPassword.AppendChar ( 'e' );
-                defaultPassword.AppendChar ( 'y' );
-                defaultPassword.AppendChar ( 'P' );
-                defaultPassword.AppendChar ( 'l' );
-                defaultPassword.AppendChar ( 'a' );
-                defaultPassword.AppendChar ( 'c' );
-                defaultPassword.AppendChar ( 'e' );
-                defaultPassword.AppendChar ( 'h' );
-                defaultPassword.AppendChar ( 'o' );
-                defaultPassword.AppendChar ( 'l' );
-                defaultPassword.AppendChar ( 'd' );
-                defaultPassword.AppendChar ( 'e' );
-                defaultPassword.AppendChar ( 'r' );
-                defaultPassword.MakeReadOnly ();
+                var password = new SecureString();
+                password.AppendChar ( 'K' );
+                password.AppendChar ( 'e' );
+                password.AppendChar ( 'y' );
+                password.AppendChar ( 'P' );
+                password.AppendChar ( 'l' );
+                password.AppendChar ( 'a' );
+                password.AppendChar ( 'c' );
+                password.AppendChar ( 'e' );
+                password.AppendChar ( 'h' );
+                password.AppendChar ( 'o' );
+                password.AppendChar ( 'l' );
+                password.AppendChar ( 'd' );
+                password.AppendChar ( 'e' );
+                password.AppendChar ( 'r' );
+                password.MakeReadOnly ();
+                defaultPassword = password;
             }
             return defaultPassword;
         }
@@ -130,7 +131,8 @@ namespace InfinityCommon
                 memoryStream.Position = 0;
                 using ( var gZipStream = new GZipStream ( memoryStream, CompressionMode.Decompress ) )
                 {
-                    gZipStream.Read ( buffer, 0, buffer.Length );
+                    for ( int read = 0, count = 1 ; read < buffer.Length && count > 0 ; read += count )
+                        count = gZipStream.Read ( buffer, read, buffer.Length - read );
                 }
                 return Encoding.UTF8.GetString ( buffer );
             }
@@ -153,7 +155,8 @@ namespace InfinityCommon
                     memoryStream.Position = 0;
                     using ( var gZipStream = new GZipStream ( memoryStream, CompressionMode.Decompress ) )
                     {
-                        gZipStream.Read ( buffer, 0, buffer.Length );
+                        for ( int read = 0, count = 1 ; read < buffer.Length && count > 0 ; read += count )
+                            count = gZipStream.Read ( buffer, read, buffer.Length - read );
                     }
                     return buffer;
                 }

@@ -231,7 +231,7 @@ namespace InfinityCommon
 
             var other = (Velocity) velocity;
 
-            return Math.Abs(other.GetValue(SetUnits) - this.amount) < double.Epsilon;
+            return Math.Abs(other.GetValue(SetUnits) - this.amount) < Constants.Epsilon;
         }
 
         #endregion
@@ -240,7 +240,7 @@ namespace InfinityCommon
 
         public override int GetHashCode()
         {
-            return amount.GetHashCode() ^ units.GetHashCode();
+            return Math.Round(FeetPerSecond, 6).GetHashCode();
         }
         
         #endregion

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Text;
@@ -46,6 +47,62 @@ namespace InfinityCommon.Tests
             data.Reload();
 
             Assert.Equal(1, data.GetSetting("Recovery", "Value"));
+        }
+
+        [Fact]
+        public void ReloadReadsASettingsFileThatAnEditorSavedAsUtf8()
+        {
+            data.SetSetting("Edited", "Value", 1);
+            data.Save();
+            data.SetSetting("Edited", "Value", 2);
+            data.Save();
+            // As Notepad saves it: UTF-8 without a byte order mark, the declaration still naming utf-16.
+            using (var store = IsolatedStorageFile.GetUserStoreForAssembly())
+            {
+                string text;
+                using (var reader = new StreamReader(store.OpenFile("AppData.xml", FileMode.Open)))
+                {
+                    text = reader.ReadToEnd();
+                }
+
+                using (var writer = new StreamWriter(store.OpenFile("AppData.xml", FileMode.Create), new UTF8Encoding(false)))
+                {
+                    writer.Write(text);
+                }
+            }
+
+            data.SetSetting("Edited", "Value", 3);
+            data.Reload();
+
+            Assert.Equal(2, data.GetSetting("Edited", "Value"));
+        }
+
+        [Fact]
+        public void SettingASettingToTheValueItHoldsChangesNothing()
+        {
+            var changes = 0;
+            EventHandler<SettingsEventArgs> count = (sender, e) => changes++;
+            data.SetSetting("SameValue", "Units", UnitType.Metric);
+            data.Save();
+            data.SettingsChanged += count;
+
+            data.SetSetting("SameValue", "Units", UnitType.Metric);
+            Assert.False(data.SettingsDirty);
+            data.SetSetting("SameValue", "Units", UnitType.English);
+            data.SettingsChanged -= count;
+
+            Assert.Equal(1, changes);
+            Assert.True(data.SettingsDirty);
+        }
+
+        [Fact]
+        public void AnotherInstanceIsInitializedWithoutTouchingTheSharedOne()
+        {
+            var copy = new AppData();
+            copy.Initialize(new AppData { Units = UnitType.Metric });
+
+            Assert.Equal(UnitType.Metric, copy.Units);
+            Assert.Equal(UnitType.English, data.Units);
         }
 
         [Fact]

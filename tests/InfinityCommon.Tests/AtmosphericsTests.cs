@@ -42,6 +42,11 @@ namespace InfinityCommon.Tests
 
             Assert.Equal(english.Pressure, metric.Pressure, 2);
             Assert.Equal(english.DensityRatio, metric.DensityRatio, 3);
+
+            var metricHill = new Atmospherics(15, UnitType.Metric, 50, 762, UnitType.Metric, new Distance(DistanceUnit.Feet, 1000));
+            var englishHill = new Atmospherics(59, UnitType.English, 50, 30, UnitType.English, new Distance(DistanceUnit.Feet, 1000));
+            Assert.Equal(55.434, englishHill.AltitudeAdjustedTemperature, 9);
+            Assert.Equal(englishHill.AltitudeAdjustedTemperature, metricHill.AltitudeAdjustedTemperature, 9);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ namespace InfinityCommon.Tests
         [InlineData("30 Cal 168gr HPBT MatchKing", "168gr HPBT MatchKing")]
         [InlineData("Cal.30-168 gr. HPBT", "168 gr. HPBT")]
         [InlineData("Custom", "Custom")]
+        [InlineData("6.5 mm", "6.5 mm")]
         public void BulletNamesLoseTheirCaliber(string name, string withoutCaliber)
         {
             var bullet = new BulletData { Name = "6MM Cal 70gr HPBT" };

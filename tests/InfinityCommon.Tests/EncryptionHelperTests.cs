@@ -27,6 +27,12 @@ namespace InfinityCommon.Tests
             Assert.True(compressed.Length < text.Length);
             Assert.Equal(text, EncryptionHelper.Decompress(compressed));
             Assert.Equal(bytes, EncryptionHelper.Decompress(EncryptionHelper.Compress(bytes)));
+            var random = new Random(7);
+            var large = new byte[200000];
+            random.NextBytes(large);
+            Assert.Equal(large, EncryptionHelper.Decompress(EncryptionHelper.Compress(large)));
+            var longText = Convert.ToBase64String(large);
+            Assert.Equal(longText, EncryptionHelper.Decompress(EncryptionHelper.Compress(longText)));
             Assert.Null(EncryptionHelper.Compress((byte[])null));
             Assert.Null(EncryptionHelper.Decompress((byte[])null));
         }

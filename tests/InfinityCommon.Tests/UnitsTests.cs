@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 
 namespace InfinityCommon.Tests
@@ -17,6 +18,7 @@ namespace InfinityCommon.Tests
             Assert.Equal(DistanceUnit.Yards, (range - new Distance(DistanceUnit.Inches, 36)).SetUnits);
             Assert.True(new Distance(DistanceUnit.Feet, 300) == range);
             Assert.False(new Distance(DistanceUnit.Feet, 301) == range);
+            Assert.Contains(new Distance(DistanceUnit.Meters, 91.44018288036576), new HashSet<Distance> { range });
             range.Feet = 600;
             Assert.Equal(200, range.Value, 9);
             Assert.Throws<DivideByZeroException>(() => range / new Distance(DistanceUnit.Feet, 0));
@@ -37,6 +39,8 @@ namespace InfinityCommon.Tests
             Assert.Equal(4.4704, wind.Convert(VelocityUnit.MetersPerSecond).Data, 4);
             Assert.Equal(0, new Velocity().Convert(VelocityUnit.FeetPerSecond).Data);
             Assert.True(new Velocity(VelocityUnit.MilesPerHour, 10) == wind);
+            Assert.True(wind == new Velocity(VelocityUnit.FeetPerSecond, 14.666666666666666));
+            Assert.Contains(new Velocity(VelocityUnit.MetersPerSecond, 4.4704089408178815), new HashSet<Velocity> { wind });
             Assert.Equal(20, (wind + new Velocity(VelocityUnit.FeetPerSecond, 14.666666666666666)).MilesPerHour, 9);
             Assert.Throws<NotSupportedException>(() => wind.SetUnits = VelocityUnit.FeetPerSecond);
         }
