@@ -75,6 +75,8 @@ namespace InfinitySeven
             {
                 isLogSettingSmall = true;
                 maximumLogSize = Log.MinLogSize;
+                SetSetting("MaximumLogSize", maximumLogSize);
+                isDirty = true;
             }
             if (isDirty)
                 SaveSettings();

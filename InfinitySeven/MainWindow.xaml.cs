@@ -565,7 +565,7 @@ namespace InfinitySeven
             try
             {
                 var serializer = new DataContractSerializer(typeof(Firearm));
-                var store = IsolatedStorageFile.GetUserStoreForAssembly();
+                using (var store = IsolatedStorageFile.GetUserStoreForAssembly())
                 using (var stream = store.OpenFile(baseFirearmName + ".dat", FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var streamReader = new StreamReader(stream);

@@ -34,6 +34,11 @@ namespace InfinitySeven
         int currentPage = -1;
 
         /// <summary>
+        /// The page shown before the current one.
+        /// </summary>
+        int lastPage = -1;
+
+        /// <summary>
         /// Current active title header.
         /// </summary>
         TextBlock currentActiveBlock;
@@ -133,6 +138,7 @@ namespace InfinitySeven
             {
                 bool moveLeft = pageNumber > this.currentPage;
 
+                this.lastPage = this.currentPage;
                 this.currentPage = pageNumber;
 
                 if (moveLeft)
@@ -474,6 +480,7 @@ namespace InfinitySeven
         void MoveToNextPage()
         {
             List<UserControl> pageControlList = PluginHelper.GetPageControlList();
+            this.lastPage = this.currentPage;
             this.currentPage++;
             this.MovePageLeft();
 
@@ -489,6 +496,7 @@ namespace InfinitySeven
         /// </summary>
         void MoveToPreviousPage()
         {
+            this.lastPage = this.currentPage;
             this.currentPage--;
             this.MovePageRight();
             this.PreviousPage.IsEnabled = this.currentPage > 0;
@@ -577,13 +585,13 @@ namespace InfinitySeven
                 this.IncomingPage.Children.Clear();
                 this.IncomingPage.Children.Add(userControl);
 
-                int currentHolder = this.currentPage - 1;
+                int currentHolder = this.lastPage;
 
                 PluginPage previous2Page = currentHolder > 1 ? pages[currentHolder - 2] as PluginPage : null;
                 PluginPage previousPage  = currentHolder > 0 ? pages[currentHolder - 1] as PluginPage : null;
                 PluginPage activePage    = currentHolder >= 0 ? pages[currentHolder] as PluginPage : null;
-                PluginPage nextPage      = currentHolder < pages.Count - 1 ? pages[currentHolder + 1] as PluginPage : null;
-                PluginPage next2Page     = currentHolder < pages.Count - 2 ? pages[currentHolder + 2] as PluginPage : null;
+                PluginPage nextPage      = pages[this.currentPage] as PluginPage;
+                PluginPage next2Page     = this.currentPage < pages.Count - 1 ? pages[this.currentPage + 1] as PluginPage : null;
 
                 NotifyPageDisplaying(activePage, false);
 
@@ -626,10 +634,10 @@ namespace InfinitySeven
                 this.IncomingPage.Children.Clear();
                 this.IncomingPage.Children.Add(userControl);
 
-                int currentHolder = this.currentPage + 1;
+                int currentHolder = this.lastPage;
 
-                PluginPage previous2Page = currentHolder > 1 ? pages[currentHolder - 2] as PluginPage : null;
-                PluginPage previousPage  = currentHolder > 0 ? pages[currentHolder - 1] as PluginPage : null;
+                PluginPage previous2Page = this.currentPage > 0 ? pages[this.currentPage - 1] as PluginPage : null;
+                PluginPage previousPage  = pages[this.currentPage] as PluginPage;
                 PluginPage activePage    = currentHolder >= 0 ? pages[currentHolder] as PluginPage : null;
                 PluginPage nextPage      = currentHolder < pages.Count - 1 ? pages[currentHolder + 1] as PluginPage: null;
                 PluginPage next2Page     = currentHolder < pages.Count - 2 ? pages[currentHolder + 2] as PluginPage : null;

@@ -139,6 +139,12 @@ namespace InfinitySeven
                         if (info.PluginType == PluginType.ControlPage)
                         {
                             object[] pluginObjects = info.Plugin.GetPluginObjects();
+                            if (pluginObjects == null)
+                            {
+                                Logger.LogMessage(string.Format(CultureInfo.InvariantCulture, Resources.LogPluginGetObjectsNull_NT, info.Plugin.PluginName), LogTypes.Error);
+                                continue;
+                            }
+
                             foreach (object pluginObject in pluginObjects)
                             {
                                 var element = pluginObject as UserControl;
@@ -240,7 +246,11 @@ namespace InfinitySeven
                                 System.IO.Directory.CreateDirectory(AppRoot);
                                 client.DownloadFileAsync(new Uri(serverpath), AppRoot + installer);
                             }
-                            catch (WebException) { }
+                            catch (WebException)
+                            {
+                                FirePluginLoading("Download Failed");
+                                LoadPlugInsInternal(ApplicationInterface);
+                            }
                         }
                     });
                 var downloadThread = new Thread(ts);
@@ -335,10 +345,12 @@ namespace InfinitySeven
             List<UpdateVersionInformation> ret = null;
             try
             {
-                XmlTextReader updateDataXMLReader = new XmlTextReader(address + "UpdateInfo.xml");
-                updateDataXMLReader.DtdProcessing = DtdProcessing.Prohibit;
-                DataContractSerializer dataContractSerializer = new DataContractSerializer(typeof(List<UpdateVersionInformation>));
-                ret = (List<UpdateVersionInformation>)dataContractSerializer.ReadObject(updateDataXMLReader);
+                using (XmlTextReader updateDataXMLReader = new XmlTextReader(address + "UpdateInfo.xml"))
+                {
+                    updateDataXMLReader.DtdProcessing = DtdProcessing.Prohibit;
+                    DataContractSerializer dataContractSerializer = new DataContractSerializer(typeof(List<UpdateVersionInformation>));
+                    ret = (List<UpdateVersionInformation>)dataContractSerializer.ReadObject(updateDataXMLReader);
+                }
             }
             catch (WebException)
             {

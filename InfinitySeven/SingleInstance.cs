@@ -46,6 +46,7 @@ namespace InfinitySeven
                         {
                             var writer = new StreamWriter(mmfs);
                             writer.Write(argsToSend);
+                            writer.Flush();
                             eventWaitHandle.Set();
 
                             // wait half second to let other app start and read file into memory
